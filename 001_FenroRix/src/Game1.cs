@@ -16,6 +16,7 @@ namespace FenroRix
         
         RacingGameView racingView;
         GameView menuView;
+        TuningGameView tuningView;
 
         
         GameView currentView;
@@ -70,12 +71,12 @@ namespace FenroRix
                     // Each AI car starts 3 units further along X and gets 20 more of the sixth
                     // argument, so car 0 has 187 and car 2 has 227.
                     cars.Add(new AICar(Content.Load<Model>(@"Models\Cars\Eskortti2"), "Another AI-Driver", 
-                        new Vector3(7875+i*3, 0, -17000), 1179, 187+i*20, 200f, 1f, 220f, carParts, 0, Content, Content.RootDirectory + @"\waypoints.xml")); 
+                        new Vector3(7875+i*3, 0, -17000), 1179, 187+i*20, 200f, 1f, 220f, carParts, 0, Content, Content.RootDirectory + "/waypoints.xml")); 
                 }
             }
 
             //Exchange the original rims with the sports rims
-            cars[0].parts[(int)carParts.carPartsByType[(int)CarPart.partType.RIMS].First.Next.Value.type] = carParts.carPartsByType[(int)CarPart.partType.RIMS].First.Next.Value;
+            cars[0].parts[(int)carParts.carPartsByType[(int)CarPart.carPartType.RIMS].First.Next.Value.type] = carParts.carPartsByType[(int)CarPart.carPartType.RIMS].First.Next.Value;
             
 
             // The terrain is prepared asynchronously; completeRacingGameView runs on terrainReady,
@@ -85,6 +86,8 @@ namespace FenroRix
             racingView.loadContent(cars, carIndex);
             menuView = new MenuView(this, graphics, Content, sounds);
             menuView.loadContent();
+            tuningView = new TuningGameView(this, graphics, Content, carParts, sounds);
+            tuningView.loadContent(cars, carIndex);
             // The menu is the only view in Components at start; the racing view is added only when
             // PLAYGAME arrives.
             currentView = menuView;
@@ -185,12 +188,22 @@ namespace FenroRix
                 {
                     sounds.nextTrack();
                 }
-                if (currentView == racingView)
+                // F2 in the menu opens the garage.
+                if (keyboardState.IsKeyDown(Keys.F2) && currentView == menuView)
+                {
+                    Components.Remove(currentView);
+                    currentView = tuningView;
+                    Components.Add(currentView);
+                    currentView.setActive();
+                }
+                if (currentView == racingView || currentView == tuningView)
                 {
                     // Escape also matches the Ctrl+Escape exit check below, so the game leaves the
                     // race and then exits in the same frame.
                     if (keyboardState.IsKeyDown(Keys.Escape) || gamePadState.IsButtonDown(Buttons.Start))
                     {
+                        if (currentView == tuningView)
+                            tuningView.restoreCars();
                         Components.Remove(currentView);
                         currentView = menuView;
                         Components.Add(currentView);

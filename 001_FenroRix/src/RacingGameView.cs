@@ -278,10 +278,10 @@ namespace FenroRix
 
             // The file is optional. Without it only the passed-in active models get physics, and
             // no barrels are placed.
-            if (File.Exists(Content.RootDirectory + "\\objects.xml"))
+            if (File.Exists(Content.RootDirectory + "/objects.xml"))
             {
                 XmlDocument objectXml = new XmlDocument();
-                FileStream fs = new FileStream(Content.RootDirectory + "\\objects.xml", FileMode.Open, FileAccess.Read);
+                FileStream fs = new FileStream(Content.RootDirectory + "/objects.xml", FileMode.Open, FileAccess.Read);
                 objectXml.Load(fs);
                 fs.Close();
                 Model barrel = Content.Load<Model>("Models/Barrel");
@@ -840,6 +840,7 @@ namespace FenroRix
                 float speedAmt = Math.Abs(cars[i].getSpeed()) * 0.36f;
                 sounds.playAICarSounds(i-1, speedAmt / cars[i].maxSpeed);
             }
+            sounds.playPlayerCarSounds(Math.Abs(cars[0].getSpeed()) * 0.36f / cars[0].maxSpeed);
             // The skid sound plays only on the ground, while drifting, above 50 km/h.
             if (cars[0].isOnGround && cars[0].isDrifting && (int)(cars[0].getSpeed() * 0.36f) > 50)
             {

@@ -333,6 +333,7 @@ namespace FenroRix
 
         public void playEffect(String cueName)
         {
+            effectBank.PlayCue(cueName);
         }
 
         public void startBraking(){

@@ -4,12 +4,10 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Objectlibrary;
-using Objectlibrary.ControlFunctions;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Audio;
 using System.Xml.Serialization;
-using Microsoft.Xna.Framework.Storage;
 
 namespace FenroRix
 {
@@ -29,6 +27,11 @@ namespace FenroRix
         Texture2D backGround;
         Texture2D cursorImage;
         CarPartList carParts;
+        // Where setActive found the cars, so that restoreCars can put them back.
+        Vector3[] positions;
+        Vector3[] facingDirections;
+        Matrix[] orientations;
+        Matrix[] modelMatrices;
 
         #endregion
 
@@ -235,11 +238,30 @@ namespace FenroRix
         /// </summary>
         public override void setActive()
         {
+            positions = cars.Select(p => p.position).ToArray();
+            facingDirections = cars.Select(p => p.facingDirection).ToArray();
+            orientations = cars.Select(p => p.orientation).ToArray();
+            modelMatrices = cars.Select(p => p.modelMatrix).ToArray();
             //Modify values
             foreach (Car p in cars)
             {
                 p.position = new Vector3(0, 0, 0);
                 p.modelMatrix = Matrix.Identity*Matrix.CreateScale(0.4f);
+            }
+        }
+
+        /// <summary>
+        /// Puts the cars back where setActive found them, at their own size, when the garage is
+        /// left; the parts chosen here stay fitted.
+        /// </summary>
+        public void restoreCars()
+        {
+            for (int i = 0; i < cars.Count; i++)
+            {
+                cars[i].position = positions[i];
+                cars[i].facingDirection = facingDirections[i];
+                cars[i].orientation = orientations[i];
+                cars[i].modelMatrix = modelMatrices[i];
             }
         }
     }

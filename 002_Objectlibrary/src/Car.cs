@@ -258,10 +258,12 @@ namespace Objectlibrary
 
                 //controler controls
 
-                turnDirection = currentGamePadState.ThumbSticks.Left.X;
-                // The gamepad always overwrites the keyboard steering and throttle, so keyboard
-                // values only remain in effect where the pad reports zero.
-                gasPedal = currentGamePadState.Triggers.Right - currentGamePadState.Triggers.Left;
+                // The pad's stick and triggers count only where they report something, so the
+                // keyboard's steering and throttle stay in effect where the pad reports zero.
+                if (currentGamePadState.ThumbSticks.Left.X != 0)
+                    turnDirection = currentGamePadState.ThumbSticks.Left.X;
+                if (currentGamePadState.Triggers.Right - currentGamePadState.Triggers.Left != 0)
+                    gasPedal = currentGamePadState.Triggers.Right - currentGamePadState.Triggers.Left;
                 
 
 
