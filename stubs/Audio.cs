@@ -102,7 +102,6 @@ namespace Microsoft.Xna.Framework.Audio
         public string Name { get; private set; }
         public bool IsPlaying { get; private set; }
         public bool IsPaused { get; private set; }
-        public bool IsStopped { get; private set; }
         public bool IsPreparing { get { return false; } }
         public bool IsStopping { get { return false; } }
 
@@ -128,14 +127,11 @@ namespace Microsoft.Xna.Framework.Audio
         public void Stop(AudioStopOptions options)
         {
             IsPlaying = IsPaused = false;
-            IsStopped = true;
         }
 
         public void Apply3D(AudioListener listener, AudioEmitter emitter) { }
 
         public void SetVariable(string name, float value) { variables[name] = value; }
-
-        public float GetVariable(string name) { return variables[name]; }
 
         void start()
         {

@@ -49,7 +49,7 @@ namespace Microsoft.Xna.Framework.Content
         }
     }
 
-    public class ContentManager : IDisposable
+    public class ContentManager
     {
         Dictionary<string, object> loaded = new Dictionary<string, object>();
 
@@ -117,7 +117,5 @@ namespace Microsoft.Xna.Framework.Content
                 return e.Types.Where(t => t != null);
             }
         }
-
-        public void Dispose() { }
     }
 }

@@ -29,9 +29,7 @@ namespace Microsoft.Xna.Framework
 
     public class GameComponent
     {
-        public Game Game { get; private set; }
-
-        public GameComponent(Game game) { Game = game; }
+        public GameComponent(Game game) { }
 
         public virtual void Initialize() { }
         public virtual void Update(GameTime gameTime) { }
@@ -82,7 +80,7 @@ namespace Microsoft.Xna.Framework
         bool exiting;
 
         public GameComponentCollection Components { get; private set; }
-        public ContentManager Content { get; set; }
+        public ContentManager Content { get; private set; }
 
         public Game()
         {

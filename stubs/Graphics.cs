@@ -29,7 +29,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public struct DisplayMode
     {
-        public int Width, Height;
+        public int Width;
     }
 
     public struct Viewport
@@ -77,7 +77,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
         internal GraphicsDevice(int width, int height)
         {
-            DisplayMode = new DisplayMode { Width = width, Height = height };
+            DisplayMode = new DisplayMode { Width = width };
             Viewport = new Viewport { Width = width, Height = height };
             RenderState = new RenderState();
             Vertices = new VertexStream[] { new VertexStream() };

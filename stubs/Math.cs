@@ -37,7 +37,6 @@ namespace Microsoft.Xna.Framework
         public bool Equals(Vector2 other) { return this == other; }
         public override bool Equals(object obj) { return obj is Vector2 && this == (Vector2)obj; }
         public override int GetHashCode() { return HashCode.Combine(X, Y); }
-        public override string ToString() { return "{X:" + X + " Y:" + Y + "}"; }
     }
 
     public struct Vector3 : IEquatable<Vector3>
@@ -48,7 +47,6 @@ namespace Microsoft.Xna.Framework
         public Vector3(float value) { X = Y = Z = value; }
 
         public static Vector3 Zero { get { return new Vector3(); } }
-        public static Vector3 One { get { return new Vector3(1); } }
         public static Vector3 Up { get { return new Vector3(0, 1, 0); } }
         public static Vector3 Forward { get { return new Vector3(0, 0, -1); } }
 
@@ -82,7 +80,6 @@ namespace Microsoft.Xna.Framework
         public bool Equals(Vector3 other) { return this == other; }
         public override bool Equals(object obj) { return obj is Vector3 && this == (Vector3)obj; }
         public override int GetHashCode() { return HashCode.Combine(X, Y, Z); }
-        public override string ToString() { return "{X:" + X + " Y:" + Y + " Z:" + Z + "}"; }
     }
 
     public struct Vector4
@@ -160,13 +157,10 @@ namespace Microsoft.Xna.Framework
     public struct Plane
     {
         public Vector3 Normal;
-        public float D;
 
         public Plane(Vector3 point1, Vector3 point2, Vector3 point3)
         {
-            Num.Plane plane = Num.Plane.CreateFromVertices(point1.N, point2.N, point3.N);
-            Normal = Vector3.From(plane.Normal);
-            D = plane.D;
+            Normal = Vector3.From(Num.Plane.CreateFromVertices(point1.N, point2.N, point3.N).Normal);
         }
     }
 
@@ -174,16 +168,12 @@ namespace Microsoft.Xna.Framework
     {
         public Vector3 Position;
         public Vector3 Direction;
-
-        public Ray(Vector3 position, Vector3 direction) { Position = position; Direction = direction; }
     }
 
     public struct BoundingSphere
     {
         public Vector3 Center;
         public float Radius;
-
-        public BoundingSphere(Vector3 center, float radius) { Center = center; Radius = radius; }
 
         /// <summary>
         /// How far along the ray it enters the sphere: 0 from inside, null when it misses.

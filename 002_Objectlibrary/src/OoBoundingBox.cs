@@ -10,10 +10,11 @@ namespace Objectlibrary
     /// </summary>
     public class OoBoundingBox
     {
-        public Vector3 position;
-        public Vector3 min;
-        public Vector3 max;
-        public Matrix orientation;
+        Vector3 position;
+        Vector3 min;
+        Vector3 max;
+        // GameModel.updateBB turns it with the model.
+        internal Matrix orientation;
 
         public OoBoundingBox(Vector3 p, Vector3 mi, Vector3 ma, Matrix o)
         {
