@@ -93,6 +93,7 @@ namespace Microsoft.Xna.Framework
         /// </summary>
         public void Run()
         {
+            // A new run reads its input afresh.
             Keyboard.framesLeft = 0;
             Initialize();
             GameTime gameTime = new GameTime();
@@ -104,11 +105,10 @@ namespace Microsoft.Xna.Framework
                 Update(gameTime);
                 if (exiting)
                     break;
-                GraphicsDevice device = graphicsDeviceManager == null ? null : graphicsDeviceManager.GraphicsDevice;
-                if (device != null)
-                    device.drawn.Clear();
+                GraphicsDevice device = graphicsDeviceManager.GraphicsDevice;
+                device.drawn.Clear();
                 Draw(gameTime);
-                string drawn = device == null ? "" : string.Concat(device.drawn.ConvertAll(line => "\n  " + line));
+                string drawn = string.Concat(device.drawn.ConvertAll(line => "\n  " + line));
                 if (drawn != lastPrinted)
                 {
                     lastPrinted = drawn;
