@@ -91,7 +91,7 @@ namespace Microsoft.Xna.Framework.Content
                 return new SpriteFont();
             if (typeof(T) == typeof(SoundEffect))
                 return new SoundEffect();
-            return new ContentReader(File.ReadLines(file)).ReadObject<T>();
+            return new ContentReader(File.ReadAllLines(file)).ReadObject<T>();
         }
 
         /// <summary>
