@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Objectlibrary;
 using Xunit;
 
@@ -37,6 +39,25 @@ namespace FenroRix.Tests
             // Left turned the car's heading to the left.
             Assert.True(cars[0].facingDirection.Y > 0.1f);
             Assert.Contains("cue BrakeOnDirt", run.output);
+        }
+
+        [Fact]
+        public void ACarWithAWheelPastTheTerrainsEdgeStandsOnTheEdge()
+        {
+            Terrain terrain = run.field<RacingGameView>("racingView").terrain;
+            // Past the far edge, and behind the near one, where Z is above nothing.
+            foreach (float z in new[] { -1023 * terrain.mapScale + 5, 30 })
+            {
+                Car car = new Car(run.game.Content.Load<Model>("Models\\Cars\\Eskortti2"), new Vector3(7875, 0, z), 1179, 187, 200f, 1f, 220f,
+                    run.field<CarPartList>("carParts"), 0, run.game.Content);
+                car.position.Y = terrain.getHeight(car.position);
+                car.orientation = Matrix.Identity;
+                Physics physics = new Physics();
+                physics.add(terrain);
+                physics.add(car);
+                physics.moveCar(car, 1 / 60f);
+                Assert.True(car.isOnGround);
+            }
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Objectlibrary;
@@ -88,6 +89,39 @@ namespace FenroRix.Tests
         }
 
         [Fact]
+        public void AnAICarSlowsForTheSharpestCurveAheadThoughAGentlerOneLiesFurther()
+        {
+            AICar car = new AICar(run.game.Content.Load<Model>("Models\\Cars\\Eskortti2"), "", Vector3.Zero, 1179, 187, 200f, 1f, 220f,
+                run.field<CarPartList>("carParts"), 0, run.game.Content, "Content/waypoints.xml");
+            // 15 degrees off 100 ahead, then 2 degrees off 1000 ahead.
+            car.current = new MapNode(null, Vector2.Zero, 0, Vector2.Zero, Vector2.Zero);
+            MapNode sharp = new MapNode(car.current, new Vector2(25.9f, -96.6f), 10, Vector2.Zero, Vector2.Zero);
+            car.nextTarget = new MapNode(sharp, new Vector2(34.9f, -999.4f), 10, Vector2.Zero, Vector2.Zero);
+            car.turnCar();
+            // Slowed for the sharper, nearer curve to the cap, 40 / 0.36.
+            Assert.InRange(car.targetSpeed, 110, 112);
+        }
+
+        [Fact]
+        public void TheCameraChasesThePlayerCarFromBehind()
+        {
+            Vector3 camera = (Vector3)typeof(RacingGameView).GetField("cameraPosition", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(racingView);
+            Assert.InRange(Vector3.Dot(camera - cars[0].position, cars[0].orientation.Backward), 150, 210);
+        }
+
+        [Fact]
+        public void APausedRadioStaysPausedUntilToggledBack()
+        {
+            SoundManager sounds = run.field<SoundManager>("sounds");
+            sounds.toggleRadio();
+            sounds.Update(new GameTime());
+            Assert.True(sounds.Synergy.IsPaused);
+            sounds.toggleRadio();
+            sounds.Update(new GameTime());
+            Assert.True(sounds.Synergy.IsPlaying);
+        }
+
+        [Fact]
         public void ABarrelStandsAtEachWaypointAndTheObjectsBarrelsThatACarHitAreGone()
         {
             Assert.Equal(((AICar)cars[1]).wayPoints.Length, racingView.objectList.Count);
@@ -107,6 +141,8 @@ namespace FenroRix.Tests
             Assert.NotEmpty(terrain.treeQuads);
             foreach (Tree tree in terrain.treeQuads)
                 Assert.Equal(1, mapGreen(new Vector2(tree.quad.Origin.X, tree.quad.Origin.Z)));
+            // The trees in sight are turned to the camera, their normals with them.
+            Assert.Contains(terrain.treeQuads, tree => tree.quad.Vertices[0].Normal != Vector3.Forward);
         }
 
         [Fact]

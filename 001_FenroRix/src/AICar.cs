@@ -38,6 +38,7 @@ namespace FenroRix
             XmlDocument doc = new XmlDocument();
             FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read);
             doc.Load(stream);
+            stream.Close();
             List<Vector2> tempWayPointsList = new List<Vector2>();
             XmlNodeList nodeList = doc.GetElementsByTagName("Node");
             foreach (XmlElement node in nodeList)
@@ -242,7 +243,7 @@ namespace FenroRix
                 // The factor is four times 180/pi, so this is the angle in degrees times 4.
                 float angleDifference = (float)((Math.Atan2(direction.Z, direction.X) - System.Math.Atan2(newForward.Y, newForward.X)) * 229.1831180523293);
                 float targetCurve = (Math.Abs(angleDifference) % 360) / tempVec.Length();
-                if (targetCurve > curve)
+                if (targetCurve * 100 > curve)
                 {
                     curve = targetCurve * 100;
                 }

@@ -129,8 +129,8 @@ namespace FenroRix{
 
                     // Looks up the terrain color map pixel under the wheel; Z is negated because
                     // the map rows run along negative Z. A green channel below 16 marks dirt. A
-                    // position off the map indexes out of range.
-                    if (terrain.mapColors[(int)(pos.X / terrain.mapScale) + (int)(-pos.Z / terrain.mapScale) * terrain.mapWidth].G < 16){
+                    // position off the map reads the nearest pixel on its edge.
+                    if (terrain.mapColors[(int)MathHelper.Clamp(pos.X / terrain.mapScale, 0, terrain.mapWidth - 1) + (int)MathHelper.Clamp(-pos.Z / terrain.mapScale, 0, terrain.mapLength - 1) * terrain.mapWidth].G < 16){
                         // Dirt slowdown grows with speed. At full speed each wheel loses 1/60 of
                         // its horizontal velocity per step.
                         float slowFactor = (car.getSpeed() / car.maxSpeed )/60;    // *** to have slow down when driving on dirt
@@ -211,7 +211,7 @@ namespace FenroRix{
                 }
                 // Backs the move off in tenths until the box is clear. After ten steps t is about
                 // zero, so the loop stops at most there, without guaranteeing separation.
-                while(bbTemp.intersects(g.bb) && t.Length() > 0){                   
+                while(bbTemp.intersects(g.bb) && t.Length() > movingAmount.Length() / 20){                   
                     t -= movingAmount / 10;
                     bbTemp.setPosition(bbOrig.getPosition() + t);
                 }

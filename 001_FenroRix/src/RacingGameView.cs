@@ -257,6 +257,7 @@ namespace FenroRix
             // Starts the shown score at the car's current score, so no "+N" animation plays for
             // points earned before the race.
             score = cars[0].scores;
+            oldScore = score;
             scoreCounter = 0;
 
             scoreDifference = 0;
@@ -813,9 +814,6 @@ namespace FenroRix
                 backwards = backwards + cars[0].orientation.Backward / 10;
                 backwards.Normalize();
                 cameraPosition = cars[0].position + 200 * (backwards) + new Vector3(0, 30, 0);
-                // This overwrites the chase position above, leaving a fixed offset of 200 along +X
-                // from the player car.
-                cameraPosition = cars[0].position + 200 * new Vector3(1, 0, 0) + new Vector3(0, 30, 0);
                 float camHeight = terrain.getHeight(cameraPosition);
                 // Keeps the camera at least 30 above the ground under it, so it does not go into
                 // hills.

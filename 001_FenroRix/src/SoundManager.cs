@@ -264,10 +264,12 @@ namespace FenroRix
             if (Synergy.IsPlaying)
             {
                 Synergy.Pause();
+                isPlayingRadio = false;
             }
             else
             {
                 Synergy.Resume();
+                isPlayingRadio = true;
             }
         }
 
@@ -318,10 +320,10 @@ namespace FenroRix
                     aiCarSounds[index,i] = effectBank.GetCue(carSoundNames[i]);
                     aiCarSounds[index,i].Apply3D(listener, emitters[index]);
                     aiCarSounds[index,i].Play();
-                    // The speed is set only when the cue is restarted, so an opponent's engine
-                    // keeps the speed it had at cue start.
-                    aiCarSounds[index,i].SetVariable("CarSpeed",speed);
                 }
+                // The speed and the 3D position follow the opponent every frame.
+                aiCarSounds[index,i].Apply3D(listener, emitters[index]);
+                aiCarSounds[index,i].SetVariable("CarSpeed",speed);
             }
         }
 

@@ -259,13 +259,13 @@ namespace FenroRix
         }
 
         /// <summary>
-        /// X and Z must pass isOnHeightmap, or the array reads go out of range. Negative Z is
-        /// mirrored by Abs, as the mesh is laid out.
+        /// Off the heightmap (see isOnHeightmap) the cell on its nearest edge is read. Negative Z
+        /// is mirrored by Abs, as the mesh is laid out.
         /// </summary>
         public float getHeight(Vector3 position)
         {
-            Int32 left = (Int32)(position.X / this.mapScale);
-            Int32 top = (Int32)Math.Abs(position.Z / this.mapScale);
+            Int32 left = (Int32)MathHelper.Clamp(position.X / this.mapScale, 0, this.mapWidth - 2);
+            Int32 top = (Int32)MathHelper.Clamp(Math.Abs(position.Z / this.mapScale), 0, this.mapLength - 2);
 
             // Fraction across the cell. For example, with mapScale 10, X=25 gives left 2 and u
             // 0.5.

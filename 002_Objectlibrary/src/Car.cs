@@ -185,7 +185,7 @@ namespace Objectlibrary
             if (isSpinning)
             {
                 currentKeyboardState = GeneralVariables.currentKeyboardState;
-                currentGamePadState = GamePad.GetState(PlayerIndex.One);
+                currentGamePadState = GamePad.GetState((PlayerIndex)playerIndex);
 
                 gasPedal = 0;
                 brakePedal = 0;

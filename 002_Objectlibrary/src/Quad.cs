@@ -90,8 +90,8 @@ namespace Objectlibrary
         }
 
         /// <summary>
-        /// Rebuilds the corners around the current Origin and Up with the new normal; texture
-        /// coordinates and indices stay unchanged.
+        /// Rebuilds the corners and vertex normals around the current Origin and Up with the new
+        /// normal; texture coordinates and indices stay unchanged.
         /// </summary>
         public void setNormal(Vector3 normal)
         {
@@ -103,9 +103,10 @@ namespace Objectlibrary
             LowerLeft = UpperLeft - (Up * Height);
             LowerRight = UpperRight - (Up * Height);
             
-            // Set the position for each vertex
+            // Set the position and normal for each vertex
+            for (int i = 0; i < Vertices.Length; i++)
+                Vertices[i].Normal = Normal;
             Vertices[0].Position = LowerLeft;
-            // Vertex normals are left as before, so lighting still uses the old normal.
             Vertices[1].Position = UpperLeft;
             Vertices[2].Position = LowerRight;
             Vertices[3].Position = UpperRight;
