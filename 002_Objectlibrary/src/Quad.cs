@@ -90,8 +90,8 @@ namespace Objectlibrary
         }
 
         /// <summary>
-        /// Rebuilds the corners and vertex normals around the current Origin and Up with the new
-        /// normal; texture coordinates and indices stay unchanged.
+        /// Rebuilds the corners and vertices around the current Origin and Up with the new normal,
+        /// as the constructor does; texture coordinates and indices keep their values.
         /// </summary>
         public void setNormal(Vector3 normal)
         {
@@ -103,13 +103,7 @@ namespace Objectlibrary
             LowerLeft = UpperLeft - (Up * Height);
             LowerRight = UpperRight - (Up * Height);
             
-            // Set the position and normal for each vertex
-            for (int i = 0; i < Vertices.Length; i++)
-                Vertices[i].Normal = Normal;
-            Vertices[0].Position = LowerLeft;
-            Vertices[1].Position = UpperLeft;
-            Vertices[2].Position = LowerRight;
-            Vertices[3].Position = UpperRight;
+            FillVertices();
 
             
 
