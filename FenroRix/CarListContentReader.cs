@@ -13,9 +13,8 @@ namespace FenroRix
         protected override CarList Read(ContentReader input, CarList existingInstance)
         {
             CarList carList = new CarList();
-            // Although named for parts, this count is the number of cars.
-            int numOfParts = input.ReadObject<int>();
-            for (int i = 0; i < numOfParts; i++)
+            int numOfCars = input.ReadObject<int>();
+            for (int i = 0; i < numOfCars; i++)
             {
                 carList.list.Add(input.ReadObject<Car>());
             }

@@ -229,7 +229,7 @@ namespace FenroRix{
             float t = (float)gameTime.ElapsedGameTime.TotalSeconds;
 
             foreach (Car b in cars) {
-                Vector3[] newVelocity = new Vector3[4];
+                Vector3[] wheelPoints = new Vector3[4];
                 moveCar(b, t);
 
                 for (int i = 0; i < 4; i++) {
@@ -243,18 +243,18 @@ namespace FenroRix{
                     // Spring compression is the gap the wheel sinks below its rest length, clamped
                     // between 0 and length.
                     b.springs[i].x = MathHelper.Clamp(b.springs[i].length - (pos.Y - h), 0, b.springs[i].length);
-                    newVelocity[i] = pos;
-                    newVelocity[i].Y += b.velocity[i].Y * t;
+                    wheelPoints[i] = pos;
+                    wheelPoints[i].Y += b.velocity[i].Y * t;
                 }
                 // calculating the height position of the car
                 b.position.Y = 0;
-                for (int i = 0; i < 4; i++) { b.position.Y += newVelocity[i].Y / 4.0f; }
+                for (int i = 0; i < 4; i++) { b.position.Y += wheelPoints[i].Y / 4.0f; }
 
                 // sort the wheel points by height (bubble sort)
-                for (int i = 0; i < 4; i++) { for (int j = i; j < 4; j++) { if (newVelocity[i].Y < newVelocity[j].Y) { Vector3 temp = newVelocity[i]; newVelocity[i] = newVelocity[j]; newVelocity[j] = temp; } } }
+                for (int i = 0; i < 4; i++) { for (int j = i; j < 4; j++) { if (wheelPoints[i].Y < wheelPoints[j].Y) { Vector3 temp = wheelPoints[i]; wheelPoints[i] = wheelPoints[j]; wheelPoints[j] = temp; } } }
 
                 // calculate the normal of the plane
-                Plane plane = new Plane(newVelocity[0], newVelocity[1], newVelocity[2]);
+                Plane plane = new Plane(wheelPoints[0], wheelPoints[1], wheelPoints[2]);
                 var normal = plane.Normal;
                 normal.Normalize();
 

@@ -716,7 +716,7 @@ namespace FenroRix
                 spriteBatch.DrawString(spriteFont, "+" + (int)(scoreDifference / 10), scorePosition, Color.White);
             }
         }
-        private void drawshiet(GameTime gameTime)
+        private void drawDebugInfo(GameTime gameTime)
         {
             string line1;
 
@@ -784,14 +784,14 @@ namespace FenroRix
                 {
                     debugNode = aiCar.nextTarget;
                     debugList = new List<GameModel>();
-                    MapNode something = (MapNode)aiCar.nextTarget;
+                    MapNode node = aiCar.nextTarget;
                     // Walks from the AI's next target back to the root, one debug ball per node.
                     // Node position.Y is used as world Z.
-                    while (something.parent != null)
+                    while (node.parent != null)
                     {
-                        Vector3 pos = new Vector3(something.position.X, terrain.getHeight(something.position), something.position.Y);
+                        Vector3 pos = new Vector3(node.position.X, terrain.getHeight(node.position), node.position.Y);
                         debugList.Add(new GameModel(Content.Load<Model>("Models\\ball"), pos, 100));
-                        something = something.parent;
+                        node = node.parent;
                     }
                 }
                 // Indexes from the end because the list was built from target to root. This throws

@@ -56,12 +56,12 @@ namespace FenroRix
         public Color[] mapColors;
         Texture2D[] treeSprite;
 
-        public Terrain(Texture2D t, Texture2D surcafe, float s, float sh, ContentManager c)
+        public Terrain(Texture2D t, Texture2D surface, float s, float sh, ContentManager c)
         {
             Content = c;
             textures = new Texture2D[4];
             mapTexture = t;
-            surfaceMap = surcafe;
+            surfaceMap = surface;
             mapWidth = mapTexture.Width;
             mapLength = mapTexture.Height;
             mapHeight = new float[mapWidth, mapLength];
@@ -74,7 +74,7 @@ namespace FenroRix
             surfaceMap.GetData<Color>(mapColors);
             // Order matters: vertices read mapHeight, and createAreas calls getHeight, so the
             // heights must be smoothed first.
-            createHeighmapData();
+            createHeightmapData();
             createVertexData();
             createIndiceData();
             createVertexNormalsData();
@@ -115,7 +115,7 @@ namespace FenroRix
             }
         }
         
-        public void createHeighmapData()
+        public void createHeightmapData()
         {
             Color[] colors = new Color[mapWidth * mapLength];
             mapTexture.GetData<Color>(colors);
