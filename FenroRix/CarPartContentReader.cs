@@ -15,7 +15,7 @@ namespace FenroRix
         {
             CarPart part = new CarPart() { 
                 name = input.ReadObject<string>(),
-                type = (Objectlibrary.CarPart.carPartType)input.ReadObject<int>(),
+                type = (CarPart.carPartType)input.ReadObject<int>(),
                 massAmount = (float)input.ReadObject<double>(),
                 massModifier = (float)input.ReadObject<double>(),
                 powerAmount = (float)input.ReadObject<double>(),

@@ -144,8 +144,6 @@ namespace FenroRix
 
         public void loadCarParts()
         {
-            carParts = new CarPartList();
-            // The object created on the previous line is replaced by the loaded list.
             carParts = Content.Load<CarPartList>("carParts");
             // Fills carPartsByType, which LoadContent relies on for the rims swap.
             carParts.initialize();
@@ -182,7 +180,7 @@ namespace FenroRix
             {
                 if (keyboardState.IsKeyDown(Keys.F1)) //Debug
                 {
-                    ((RacingGameView)racingView).watchingComputer = ! ((RacingGameView)racingView).watchingComputer;
+                    racingView.watchingComputer = ! racingView.watchingComputer;
                 }
                 if (keyboardState.IsKeyDown(Keys.F5))
                 {

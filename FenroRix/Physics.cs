@@ -255,8 +255,6 @@ namespace FenroRix{
 
                 // calculate the normal of the plane
                 Plane plane = new Plane(wheelPoints[0], wheelPoints[1], wheelPoints[2]);
-                var normal = plane.Normal;
-                normal.Normalize();
 
                 // set the normal
                 b.orientation.Up = plane.Normal;

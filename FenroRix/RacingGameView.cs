@@ -213,7 +213,7 @@ namespace FenroRix
             // texture cannot be read while it is still bound.
             graphics.GraphicsDevice.SetRenderTarget(0, renderTarget as RenderTarget2D);
             //Get the texture from the target
-            Texture2D treeTexture = (Texture2D)treeRenderTarget.GetTexture();
+            Texture2D treeTexture = treeRenderTarget.GetTexture();
             
             //Gets the colors from the texture
             Color[] pixels= new Color[treeTexture.Width*treeTexture.Height];
@@ -350,7 +350,7 @@ namespace FenroRix
                 float distance = Vector3.Distance(d.gameModel.position, cameraPosition);
                 if (distance > 1850f)
                 {
-                    d.tree.alphaLevel = (float)Math.Min((distance - 1850f) / 250f, 1f);
+                    d.tree.alphaLevel = Math.Min((distance - 1850f) / 250f, 1f);
                     tempSprites.Add(d.tree);
                     d.is3D = false;
                 }
@@ -404,10 +404,6 @@ namespace FenroRix
                     //only if the trees are not too far.
                     if ((q.Origin - cameraPosition).Length() < 6000f)
                     {
-                        // billBoardMatrix is built but not used; facing comes from setNormal on
-                        // the quad instead.
-                        Matrix billBoardMatrix = Matrix.CreateConstrainedBillboard(q.Origin, cameraPosition,
-                            Vector3.Up, null, null);
                         Vector3 toCamera = cameraPosition - q.Origin;
                         toCamera.Normalize();
                         // Rotates the quad in place toward the camera, so the vertices change
@@ -712,8 +708,8 @@ namespace FenroRix
                 // Moves from the screen centre to just right of the score label over 120 updates.
                 // At scoreCounter 60 the "+N" sits halfway.
                 Vector2 scorePosition = new Vector2(MathHelper.Lerp(titleSafeArea.Center.X, titleSafeArea.Left + 400 + 60, (float)scoreCounter / 120), MathHelper.Lerp(titleSafeArea.Center.Y, titleSafeArea.Top + 10, (float)scoreCounter / 120));
-                spriteBatch.DrawString(spriteFont, "+" + (int)(scoreDifference / 10), scorePosition + Vector2.One, Color.Black);
-                spriteBatch.DrawString(spriteFont, "+" + (int)(scoreDifference / 10), scorePosition, Color.White);
+                spriteBatch.DrawString(spriteFont, "+" + scoreDifference / 10, scorePosition + Vector2.One, Color.Black);
+                spriteBatch.DrawString(spriteFont, "+" + scoreDifference / 10, scorePosition, Color.White);
             }
         }
         private void drawDebugInfo(GameTime gameTime)
@@ -800,7 +796,7 @@ namespace FenroRix
             }
             if (watchingComputer)
             {
-                Matrix aiCarRotation = Matrix.CreateRotationY((cars[1].facingDirection.Y) * (1));
+                Matrix aiCarRotation = Matrix.CreateRotationY(cars[1].facingDirection.Y);
                 // The camera sits 400 behind and 50 above the AI car, rotated with its heading.
                 cameraPosition = cars[1].position + Vector3.Transform(new Vector3(0, 50, 400),
                     aiCarRotation);
@@ -809,7 +805,6 @@ namespace FenroRix
             
             else
             {
-                Matrix cameraRotation = Matrix.CreateRotationY(cars[0].facingDirection.Y * (1f));
                 Vector3 backwards = new Vector3(cars[0].orientation.Backward.X, 0, cars[0].orientation.Backward.Z);
                 backwards = backwards + cars[0].orientation.Backward / 10;
                 backwards.Normalize();

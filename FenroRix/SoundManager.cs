@@ -91,9 +91,9 @@ namespace FenroRix
             musicCategory = engine.GetCategory("Music");
             effectCategory = engine.GetCategory("Default");
             menuCategory = engine.GetCategory("Menu");
-            musicCategory.SetVolume((float)GeneralVariables.radioVolume);
-            effectCategory.SetVolume((float)GeneralVariables.effectVolume);
-            menuCategory.SetVolume((float)GeneralVariables.effectVolume);
+            musicCategory.SetVolume(GeneralVariables.radioVolume);
+            effectCategory.SetVolume(GeneralVariables.effectVolume);
+            menuCategory.SetVolume(GeneralVariables.effectVolume);
             #endregion
 
             // Unmuted at the beginning of the game.
@@ -210,8 +210,8 @@ namespace FenroRix
         {           
                 // Volumes come back from GeneralVariables, so a change made through
                 // changeEffectVolume while muted is lost unless GeneralVariables was also updated.
-                effectCategory.SetVolume((float)GeneralVariables.effectVolume);
-                musicCategory.SetVolume((float)GeneralVariables.radioVolume);
+                effectCategory.SetVolume(GeneralVariables.effectVolume);
+                musicCategory.SetVolume(GeneralVariables.radioVolume);
             isMuted = false;
         }
 

@@ -171,9 +171,6 @@ namespace FenroRix
                     }
                     if (!exists)
                     {
-
-                        CarPart part = cars[carIndex].parts[cursorPosition - 1];
-                        LinkedListNode<CarPart> node = carParts.carPartsByType[cursorPosition - 1].Find(part);
                         cars[carIndex].parts[cursorPosition - 1] = carParts.carPartsByType[cursorPosition - 1].Find(cars[carIndex].parts[cursorPosition - 1]).Next.Value;
                     }
 
@@ -203,9 +200,6 @@ namespace FenroRix
                     }
                     if (!exists)
                     {
-
-                        CarPart part = cars[carIndex].parts[cursorPosition - 1];
-                        LinkedListNode<CarPart> node = carParts.carPartsByType[cursorPosition - 1].Find(part);
                         cars[carIndex].parts[cursorPosition - 1] = carParts.carPartsByType[cursorPosition - 1].Find(cars[carIndex].parts[cursorPosition - 1]).Previous.Value;
                     }
 

@@ -140,12 +140,6 @@ namespace Microsoft.Xna.Framework
             return From(Num.Matrix4x4.CreatePerspectiveFieldOfView(fieldOfView, aspectRatio, nearPlaneDistance, farPlaneDistance));
         }
 
-        public static Matrix CreateConstrainedBillboard(Vector3 objectPosition, Vector3 cameraPosition, Vector3 rotateAxis, Vector3? cameraForwardVector, Vector3? objectForwardVector)
-        {
-            return From(Num.Matrix4x4.CreateConstrainedBillboard(objectPosition.N, cameraPosition.N, rotateAxis.N,
-                (cameraForwardVector ?? Vector3.Forward).N, (objectForwardVector ?? Vector3.Forward).N));
-        }
-
         public static Matrix Invert(Matrix matrix)
         {
             Num.Matrix4x4 result;
