@@ -241,7 +241,7 @@ namespace FenroRix
                 Vector3 tempVec = direction;
                 direction.Normalize();
                 // The factor is four times 180/pi, so this is the angle in degrees times 4.
-                float angleDifference = (float)((Math.Atan2(direction.Z, direction.X) - Math.Atan2(newForward.Y, newForward.X)) * 229.1831180523293);
+                float angleDifference = (float)((Math.Atan2(direction.Z, direction.X) - Math.Atan2(newForward.Y, newForward.X)) * (4 * 180 / Math.PI));
                 float targetCurve = (Math.Abs(angleDifference) % 360) / tempVec.Length();
                 if (targetCurve * 100 > curve)
                 {

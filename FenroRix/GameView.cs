@@ -30,8 +30,8 @@ namespace FenroRix{
             spriteBatch= new SpriteBatch(graphics.GraphicsDevice);
             spriteFont = Content.Load<SpriteFont>("Arial");
             
-            // Status starts at 1, since 0 breaks the game's menu handling.
-            status = (GeneralVariables.MENUMESSAGES)1;//keep the return to be error-resistant. if this returns 0 the game will break.
+            // Status starts at NOTHING, which is 1, since 0 breaks the game's menu handling.
+            status = GeneralVariables.MENUMESSAGES.NOTHING;//keep the return to be error-resistant. if this returns 0 the game will break.
         }
 
         /// <summary>

@@ -85,7 +85,7 @@ namespace FenroRix
             
             // 45 degree field of view with near plane 1 and far plane 10000. Distance culling
             // elsewhere (3000 for models, 6000 for tree sprites) stays inside this far plane.
-            projectionMatrix= Matrix.CreatePerspectiveFieldOfView((float)(Math.PI / 4.0f), graphics.GraphicsDevice.Viewport.AspectRatio, 1f, 10000f);
+            projectionMatrix= Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver4, graphics.GraphicsDevice.Viewport.AspectRatio, 1f, 10000f);
 
             physics = new Physics();
 
