@@ -72,11 +72,10 @@ namespace FenroRix
                 closedList = new List<MapNode>();
                 nextTarget = null;
             }
-            bool recalculatePath = true;
-            // Despite its name, the path is found again only when this flag stays false.
+            bool keepPath = true;
             if (nextTarget == null || current == null || (current.parent != null && current.parent == nextTarget))
             {
-                recalculatePath = false;
+                keepPath = false;
             }
             if (current != null && nextTarget != null)
             {
@@ -89,7 +88,7 @@ namespace FenroRix
                     current = current.parent;
                 }
             }
-            if (!recalculatePath)
+            if (!keepPath)
             {
                 findPath();
             }
